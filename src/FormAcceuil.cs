@@ -428,6 +428,10 @@ namespace sauv_bd
 
                         AjouterErreur(texte_erreur, Id_catalogue_en_cours);
 
+                        liste_soc_id.Add("-1");
+                        liste_soc_nom.Add("");
+                        liste_soc_raison.Add("");
+
                         continue;
                     }
                     finally
@@ -1166,7 +1170,7 @@ namespace sauv_bd
                     {
                         HttpContent content = new StringContent(JsonConvert.SerializeObject(cli_sauvegarde), Encoding.UTF8, "application/json");
 
-                        var lien = "http://203.0.113.10:64200/api/DonneesClientSauvegarde";
+                        var lien = System.Configuration.ConfigurationManager.AppSettings["lien_api_sauvegarde"];
                         HttpResponseMessage response = await httpClient.PostAsync(lien, content);
                         if (!response.IsSuccessStatusCode)
                         {
@@ -2229,11 +2233,11 @@ namespace sauv_bd
             if (WindowState == FormWindowState.Normal)
             {
                 notifyIcon1.Visible = false;
-                ShowInTaskbar = true;
+                if (Type.GetType("Mono.Runtime") == null) ShowInTaskbar = true; // sous Mono, changer ShowInTaskbar recrée la fenêtre et relance Load
             }
             else if (WindowState == FormWindowState.Minimized)
             {
-                ShowInTaskbar = false;
+                if (Type.GetType("Mono.Runtime") == null) ShowInTaskbar = false;
                 notifyIcon1.Visible = true;
             }
 
@@ -2732,7 +2736,7 @@ namespace sauv_bd
         {
             string result = "";
 
-            if (file.Attributes == FileAttributes.Archive)
+            if (file.Attributes == FileAttributes.Archive || file.Attributes == FileAttributes.Normal) // Normal : fichier sans attribut Archive (Mono)
             {
                 if ((file.Extension == ".zip") || (file.Extension == ".rar") || (file.Extension == ".gz"))
                 {

@@ -1,0 +1,28 @@
+using System;
+using System.IO;
+
+namespace BraleZo.RecupErreur
+{
+    /// <summary>
+    /// Enregistre les erreurs inattendues dans erreurs_sauvegarde.txt (dossier de travail).
+    /// Appelée depuis des threads d'arrière-plan : aucune boîte de dialogue, aucune exception.
+    /// </summary>
+    public static class ClassErreur
+    {
+        private const string fichier_erreurs = "erreurs_sauvegarde.txt";
+
+        public static void Erreur(string message, string titre)
+        {
+            try
+            {
+                lock (fichier_erreurs)
+                {
+                    File.AppendAllText(fichier_erreurs, DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " [" + titre + "] " + message + Environment.NewLine);
+                }
+            }
+            catch (Exception)
+            {
+            }
+        }
+    }
+}
