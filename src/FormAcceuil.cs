@@ -2058,7 +2058,7 @@ namespace sauv_bd
                 return;
             }
 
-            Process.Start(new ProcessStartInfo(file));
+            Process.Start(Type.GetType("Mono.Runtime") == null ? new ProcessStartInfo(file) : new ProcessStartInfo("xdg-open", file)); // Mono n'ouvre pas un document par le shell
         }
 
         private void Stop_button_Click(object sender, EventArgs e)

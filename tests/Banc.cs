@@ -1,12 +1,15 @@
+using BraleZo.Outils;
 using sauv_bd.Classes;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using Xunit;
 
 namespace sauv_bd.Tests
 {
@@ -35,7 +38,7 @@ namespace sauv_bd.Tests
         public static readonly string PortSql = Environment.GetEnvironmentVariable("PORT_SQL") ?? "14330";
         public static readonly string PortFtp = Environment.GetEnvironmentVariable("PORT_FTP") ?? "2121";
         public const string Temp = @"C:\gc\Temp\", Archives = @"C:\gc\archives\";
-        public const string Catalogue = "test_gestion", Images = "test_donnees_images";
+        public const string Catalogue = "test_gestion", Images = "test_donnees_images", Maj = "www.backup-maj.example";
 
         public readonly string Travail, Sousrep;
         public FormAcceuil Form;
@@ -56,6 +59,9 @@ namespace sauv_bd.Tests
                    "b.commit()\n" +
                    "i=sqlite3.connect(sys.argv[1]+'/" + Images + ".db')\n" +
                    "i.executescript('CREATE TABLE IF NOT EXISTS images (id INTEGER)')\n", Path.Combine(Dossier, "bases"));
+            // La vérification de connexion à Internet (IsConnectedToInternet)
+            Directory.CreateDirectory(Path.Combine(Dossier, "web", "www.google.com"));
+            File.WriteAllText(Path.Combine(Dossier, "web", "www.google.com", "index.html"), "<html></html>");
         }
 
         public Banc()
@@ -81,6 +87,47 @@ namespace sauv_bd.Tests
         }
 
         public string Ftp(string chemin = "") => Path.Combine(Dossier, "ftp", "files", Sousrep, chemin);
+
+        /// <summary>Dossier du serveur FTP créé par FTP : l'utilisateur FTP peut y supprimer.</summary>
+        public string Creer_dossier_ftp(string chemin = "")
+        {
+            var ftp = new FTP.Ftp("ftp://127.0.0.1:" + PortFtp, "sauvbd", "sauvbd");
+            ftp.CreateDirectory("files/" + Sousrep);
+            if (chemin != "")
+                ftp.CreateDirectory("files/" + Sousrep + "/" + chemin);
+            return Ftp(chemin);
+        }
+
+        public static string Base(string catalogue) => Path.Combine(Dossier, "bases", catalogue + ".db");
+
+        /// <summary>Contenu d'un fichier .gz.cr : décrypté (Securite) puis décompressé.</summary>
+        public static byte[] Dechiffrer(string fichier_cr)
+        {
+            string gz = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".gz");
+            Assert.True(Securite.F_DecryptFile(fichier_cr, gz));
+            using (var flux = new GZipStream(File.OpenRead(gz), CompressionMode.Decompress))
+            using (var memoire = new MemoryStream())
+            {
+                flux.CopyTo(memoire);
+                return memoire.ToArray();
+            }
+        }
+
+        /// <summary>SauvBD.xml servi par la doublure d'Internet ; la mise à jour est une copie de cet exe, qui laisse une trace.</summary>
+        public static string Servir_mise_a_jour(string version)
+        {
+            string dossier = Path.Combine(Dossier, "web", Maj, "AutoUpdate");
+            Directory.CreateDirectory(dossier);
+            File.WriteAllText(Path.Combine(dossier, "SauvBD.xml"),
+                "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<item>\n  <version>" + version + "</version>\n" +
+                "  <url>http://" + Maj + "/AutoUpdate/SauvBD_maj.exe</url>\n" +
+                "  <changelog>http://" + Maj + "/AutoUpdate/changelog.txt</changelog>\n  <mandatory>false</mandatory>\n</item>\n");
+            File.WriteAllLines(Path.Combine(dossier, "changelog.txt"), new[] { "Version " + version, "- sauvegarde plus rapide" });
+            File.Copy(typeof(Banc).Assembly.Location, Path.Combine(dossier, "SauvBD_maj.exe"), true);
+            string telecharge = Path.Combine(Path.GetTempPath(), "SauvBD_maj.exe");
+            File.Delete(telecharge);
+            return telecharge;
+        }
 
         /// <summary>configuration_sauvBd.xml et Liste_catalogue_sauvBd.xml du dossier de travail.</summary>
         public void Parametrer(Action<Parametres_sauvegarde> modifier, params string[] catalogues)
@@ -157,11 +204,9 @@ namespace sauv_bd.Tests
                 // MessageBox de Mono : son texte est dans le champ msgbox_text
                 var texte = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f);
                 Dialogues.Add(f.GetType().Name + ": " + (texte ?? f.Text));
-                if (reponses.Count > 0)
-                {
-                    var action = reponses.Dequeue();
-                    f.BeginInvoke(new Action(() => action(f)));
-                }
+                // Une boîte inattendue est fermée (Cancel) : le test échoue au lieu de rester bloqué
+                var action = reponses.Count > 0 ? reponses.Dequeue() : Bouton(DialogResult.Cancel);
+                f.BeginInvoke(new Action(() => action(f)));
             }
         }
 
@@ -181,7 +226,12 @@ namespace sauv_bd.Tests
             minuteur.Dispose();
             foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
                 f.Dispose();
-            BraleZo.Outils.Log_BraleZo.Instance?.Dispose();
+            Log_BraleZo.Instance?.Dispose();
+            // Événement statique : un seul FormAcceuil par processus dans le programme, un par test ici
+            typeof(AutoUpdaterDotNET.AutoUpdater).GetField("CheckForUpdateEvent", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+            // Pas de mise à jour servie en dehors des tests qui la posent
+            if (Directory.Exists(Path.Combine(Dossier, "web", Maj)))
+                Directory.Delete(Path.Combine(Dossier, "web", Maj), true);
             Directory.SetCurrentDirectory(Path.GetTempPath());
         }
     }
