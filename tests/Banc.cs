@@ -103,7 +103,7 @@ namespace sauv_bd.Tests
         /// <summary>Contenu d'un fichier .gz.cr : décrypté (Securite) puis décompressé.</summary>
         public static byte[] Dechiffrer(string fichier_cr)
         {
-            string gz = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".gz");
+            string gz = Guid.NewGuid() + ".gz";
             Assert.True(Securite.F_DecryptFile(fichier_cr, gz));
             using (var flux = new GZipStream(File.OpenRead(gz), CompressionMode.Decompress))
             using (var memoire = new MemoryStream())
@@ -233,6 +233,7 @@ namespace sauv_bd.Tests
             if (Directory.Exists(Path.Combine(Dossier, "web", Maj)))
                 Directory.Delete(Path.Combine(Dossier, "web", Maj), true);
             Directory.SetCurrentDirectory(Path.GetTempPath());
+            Directory.Delete(Travail, true);
         }
     }
 }
