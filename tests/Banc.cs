@@ -46,6 +46,7 @@ namespace sauv_bd.Tests
         private readonly Queue<Action<Form>> reponses = new Queue<Action<Form>>();
         private readonly HashSet<Form> vus = new HashSet<Form>();
         private readonly System.Windows.Forms.Timer minuteur = new System.Windows.Forms.Timer { Interval = 50 };
+        private readonly SynchronizationContext contexte_xunit;
 
         static Banc()
         {
@@ -74,6 +75,9 @@ namespace sauv_bd.Tests
             typeof(Form_param).TypeInitializer.Invoke(null, null);
             if (Directory.Exists(Archives))
                 Directory.Delete(Archives, true);
+            // Comme sous Application.Run : les suites (BackgroundWorker d'AutoUpdater) reviennent sur le thread UI
+            contexte_xunit = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new WindowsFormsSynchronizationContext());
             minuteur.Tick += Repondre_dialogues;
             minuteur.Start();
         }
@@ -190,6 +194,14 @@ namespace sauv_bd.Tests
 
         public static Action<Form> Bouton(DialogResult resultat) => f => f.DialogResult = resultat;
 
+        private static readonly Action<Form> Fermer = f =>
+        {
+            if ((f.CancelButton ?? f.AcceptButton) is IButtonControl bouton)
+                bouton.PerformClick();
+            else
+                f.DialogResult = DialogResult.Cancel;
+        };
+
         public static Action<Form> Mot_de_passe(string mdp) => f =>
         {
             Prive<TextBox>(f, "textBox_mdp").Text = mdp;
@@ -204,9 +216,12 @@ namespace sauv_bd.Tests
                 // MessageBox de Mono : son texte est dans le champ msgbox_text
                 var texte = f.GetType().GetField("msgbox_text", BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(f);
                 Dialogues.Add(f.GetType().Name + ": " + (texte ?? f.Text));
-                // Une boîte inattendue est fermée (Cancel) : le test échoue au lieu de rester bloqué
-                var action = reponses.Count > 0 ? reponses.Dequeue() : Bouton(DialogResult.Cancel);
-                f.BeginInvoke(new Action(() => action(f)));
+                // Une boîte inattendue est fermée par son bouton Annuler (ou OK) : le test échoue au lieu de rester bloqué
+                var action = reponses.Count > 0 ? reponses.Dequeue() : Fermer;
+                // Par un minuteur à part (BeginInvoke attendrait si la boîte vient elle-même d'un message asynchrone)
+                var declencheur = new System.Windows.Forms.Timer { Interval = 1 };
+                declencheur.Tick += (s, ev) => { declencheur.Dispose(); action(f); };
+                declencheur.Start();
             }
         }
 
@@ -232,6 +247,7 @@ namespace sauv_bd.Tests
             // Pas de mise à jour servie en dehors des tests qui la posent
             if (Directory.Exists(Path.Combine(Dossier, "web", Maj)))
                 Directory.Delete(Path.Combine(Dossier, "web", Maj), true);
+            SynchronizationContext.SetSynchronizationContext(contexte_xunit);
             Directory.SetCurrentDirectory(Path.GetTempPath());
             Directory.Delete(Travail, true);
         }
