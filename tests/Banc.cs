@@ -183,7 +183,7 @@ namespace sauv_bd.Tests
         }
 
         public List<string> Lignes_grille() =>
-            Prive<DataGridView>(Form, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[0 + 1].Value + " " + r.Cells[2].Value).ToList();
+            Prive<DataGridView>(Form, "dataGridView1").Rows.Cast<DataGridViewRow>().Select(r => r.Cells[1].Value + " " + r.Cells[2].Value).ToList();
 
         /// <summary>Réponses aux prochaines boîtes de dialogue, dans l'ordre où elles s'ouvrent.</summary>
         public void Repondre(params Action<Form>[] actions)

@@ -188,11 +188,16 @@ namespace sauv_bd.Tests
         {
             using (var banc = new Banc())
             {
-                // Catalogue inconnu du serveur
-                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_local = true; }, "catalogue_inconnu");
+                // Catalogue inconnu du serveur : la ligne d'erreur, et son compte rendu à l'API
+                string recus = Path.Combine(Banc.Dossier, "web", "DonneesClientSauvegarde.txt");
+                int avant = File.Exists(recus) ? File.ReadAllLines(recus).Length : 0;
+                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_ftp = true; }, "catalogue_inconnu");
                 var form = banc.Demarrer();
                 banc.Sauvegarder();
-                Assert.Equal(new[] { "Echec Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée." }, banc.Lignes_grille());
+                Assert.Contains("Echec Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée.", banc.Lignes_grille());
+                Banc.Pomper(() => File.Exists(recus) && File.ReadAllLines(recus).Length > avant);
+                Assert.Contains("\"Dcs_soc_id\":-1,\"Dcs_date\"", File.ReadAllLines(recus).Last());
+                Assert.Contains("\"Dcs_ok\":\"N\",\"Dcs_erreur\":\"Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée. [Login FTP: sauvbd]\"", File.ReadAllLines(recus).Last());
                 form.Dispose();
 
                 // BACKUP DATABASE en échec : le message du serveur dans la grille et dans l'alerte
