@@ -49,12 +49,16 @@ namespace sauv_bd.Tests
         {
             using (var banc = new Banc())
             {
-                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_ftp = true; p.sauvegarde_local = true; }, Banc.Catalogue);
+                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_ftp = true; p.sauvegarde_local = true; }, Banc.Catalogue, Banc.Images);
                 banc.Demarrer();
                 banc.Sauvegarder();
 
-                Assert.Contains("OK Base de donnée test_gestion Upload  réussie ", banc.Lignes_grille());
-                Assert.Contains("OK Base de donnée test_gestion copie locale réussi ", banc.Lignes_grille());
+                foreach (string catalogue in new[] { Banc.Catalogue, Banc.Images })
+                {
+                    Assert.Contains("OK Base de donnée " + catalogue + " Upload  réussie ", banc.Lignes_grille());
+                    Assert.Contains("OK Base de donnée " + catalogue + " copie locale réussi ", banc.Lignes_grille());
+                }
+                Assert.Single(Directory.GetFiles(banc.Ftp(), "sauv_7_Test_Soc_test_donnees_images_*.bak.gz.cr"));
                 string nom = "sauv_7_Test_Soc_test_gestion_" + DateTime.Now.ToString("dd_MM_yyyy") + "_*.bak.gz.cr";
                 string distant = Directory.GetFiles(banc.Ftp(), nom).Single();
                 string local = Directory.GetFiles(Path.Combine(banc.Travail, "copies"), nom).Single();

@@ -10,12 +10,13 @@ namespace BraleZo.RecupErreur
     public static class ClassErreur
     {
         private const string fichier_erreurs = "erreurs_sauvegarde.txt";
+        private static readonly object verrou = new object();
 
         public static void Erreur(string message, string titre)
         {
             try
             {
-                lock (fichier_erreurs)
+                lock (verrou)
                 {
                     File.AppendAllText(fichier_erreurs, DateTime.Now.ToString("dd/MM/yyyy HH:mm:ss") + " [" + titre + "] " + message + Environment.NewLine);
                 }
