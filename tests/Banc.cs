@@ -102,6 +102,18 @@ namespace sauv_bd.Tests
             return Ftp(chemin);
         }
 
+        private static string Comptes_rendus => Path.Combine(Dossier, "web", "DonneesClientSauvegarde.txt");
+
+        /// <summary>Nombre de comptes rendus reçus par la doublure de l'API.</summary>
+        public static int Nombre_comptes_rendus() => File.Exists(Comptes_rendus) ? File.ReadAllLines(Comptes_rendus).Length : 0;
+
+        /// <summary>Le compte rendu reçu après les avant premiers, attendu au plus 10 s.</summary>
+        public static string Compte_rendu_suivant(int avant)
+        {
+            Pomper(() => Nombre_comptes_rendus() > avant);
+            return File.ReadAllLines(Comptes_rendus)[avant];
+        }
+
         public static string Base(string catalogue) => Path.Combine(Dossier, "bases", catalogue + ".db");
 
         /// <summary>Contenu d'un fichier .gz.cr : décrypté (Securite) puis décompressé.</summary>

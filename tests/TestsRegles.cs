@@ -189,15 +189,14 @@ namespace sauv_bd.Tests
             using (var banc = new Banc())
             {
                 // Catalogue inconnu du serveur : la ligne d'erreur, et son compte rendu à l'API
-                string recus = Path.Combine(Banc.Dossier, "web", "DonneesClientSauvegarde.txt");
-                int avant = File.Exists(recus) ? File.ReadAllLines(recus).Length : 0;
+                int avant = Banc.Nombre_comptes_rendus();
                 banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_ftp = true; }, "catalogue_inconnu");
                 var form = banc.Demarrer();
                 banc.Sauvegarder();
                 Assert.Contains("Echec Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée.", banc.Lignes_grille());
-                Banc.Pomper(() => File.Exists(recus) && File.ReadAllLines(recus).Length > avant);
-                Assert.Contains("\"Dcs_soc_id\":-1,\"Dcs_date\"", File.ReadAllLines(recus).Last());
-                Assert.Contains("\"Dcs_ok\":\"N\",\"Dcs_erreur\":\"Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée. [Login FTP: sauvbd]\"", File.ReadAllLines(recus).Last());
+                string json = Banc.Compte_rendu_suivant(avant);
+                Assert.Contains("\"Dcs_soc_id\":-1,\"Dcs_date\"", json);
+                Assert.Contains("\"Dcs_ok\":\"N\",\"Dcs_erreur\":\"Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée. [Login FTP: sauvbd]\"", json);
                 form.Dispose();
 
                 // BACKUP DATABASE en échec : le message du serveur dans la grille et dans l'alerte

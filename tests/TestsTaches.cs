@@ -154,14 +154,13 @@ namespace sauv_bd.Tests
         {
             using (var banc = new Banc())
             {
-                string recus = Path.Combine(Banc.Dossier, "web", "DonneesClientSauvegarde.txt");
-                int avant = File.Exists(recus) ? File.ReadAllLines(recus).Length : 0;
+                int avant = Banc.Nombre_comptes_rendus();
                 banc.Parametrer(p => p.sauvegarde_ftp = true, Banc.Catalogue);
                 banc.Demarrer();
                 banc.Sauvegarder();
-                Banc.Pomper(() => File.Exists(recus) && File.ReadAllLines(recus).Length > avant);
 
-                string json = File.ReadAllLines(recus).Skip(avant).Single();
+                string json = Banc.Compte_rendu_suivant(avant);
+                Assert.Equal(avant + 1, Banc.Nombre_comptes_rendus());
                 Assert.Contains("\"Dcs_soc_id\":7,", json);
                 Assert.Contains("\"Dcs_ok\":\"O\",\"Dcs_erreur\":\"\",\"Dcs_soc_nom\":\"Test Soc\",\"Dcs_soc_raison\":\"Societe de test\",\"Dcs_version\":0", json);
             }
