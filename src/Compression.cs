@@ -9,17 +9,21 @@ namespace sauv_bd
 {
     public partial class Compression
     {
-        public static void ExtractTGZ(String gzArchiveName)
+        public static void ExtractTGZ(String gzArchiveName, String destFolder)
         {
             Stream inStream = File.OpenRead(gzArchiveName);
             Stream gzipStream = new GZipInputStream(inStream);
-
-            TarArchive tarArchive = TarArchive.CreateInputTarArchive(gzipStream);
-            tarArchive.ExtractContents("D:\\TestGzTar");
-            tarArchive.Close();
-
-            gzipStream.Close();
-            inStream.Close();
+            try
+            {
+                TarArchive tarArchive = TarArchive.CreateInputTarArchive(gzipStream);
+                tarArchive.ExtractContents(destFolder);
+                tarArchive.Close();
+            }
+            finally
+            {
+                gzipStream.Close();
+                inStream.Close();
+            }
         }
 
         public static bool CreateSample(string sourceDirectory, string destinationDirectory, string new_file_name)
@@ -29,13 +33,22 @@ namespace sauv_bd
             outStream = File.Create(destinationDirectory + @"\" + new_file_name + ".gz");
             Stream gzoStream = new GZipOutputStream(outStream);
             tarArchive = TarArchive.CreateOutputTarArchive(gzoStream);
-            tarArchive.RootPath = sourceDirectory.Replace('\\', '/');
-            if (tarArchive.RootPath.EndsWith("/"))
-                tarArchive.RootPath = tarArchive.RootPath.Remove(tarArchive.RootPath.Length - 1);
+            try
+            {
+                tarArchive.RootPath = sourceDirectory.Replace('\\', '/');
+                if (tarArchive.RootPath.EndsWith("/"))
+                    tarArchive.RootPath = tarArchive.RootPath.Remove(tarArchive.RootPath.Length - 1);
 
-            AddDirectoryFilesToTar(tarArchive, sourceDirectory, true);
-
-            tarArchive.Close();
+                AddDirectoryFilesToTar(tarArchive, sourceDirectory, true);
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+            finally
+            {
+                tarArchive.Close();
+            }
 
             return true;
         }
@@ -65,25 +78,28 @@ namespace sauv_bd
                 zipStream = new ZipOutputStream(File.Create(currentDirectory + zipFileName));
 
                 // Add our files into the Zip stream
-                string[] filenames = Directory.GetFileSystemEntries(targetDirectory);
+                string[] filenames = Directory.GetFileSystemEntries(targetDirectory, "*", SearchOption.AllDirectories);
                 // modif 17/05/16 System.IO.Directory.GetFiles 
                 // permet de lister les fichiers et repertoires 
                 // enrgt modif ok permet de prendre en compte les répertoires
 
                 foreach (string filename in filenames)
                 {
+                    // Chemin relatif au dossier zippé : les sous-dossiers gardent leur contenu
+                    string relativeName = ZipEntry.CleanName(filename.Substring(targetDirectory.TrimEnd('\\', '/').Length + 1));
+
                     // First add my directories to the zip
                     if (System.IO.Directory.Exists(filename))
                     {
-                        DirectoryInfo di = new DirectoryInfo(filename);
-                        zipStream.PutNextEntry(new ZipEntry(di.Name));
+                        // Le '/' final fait de l'entrée un dossier, et non un fichier vide
+                        zipStream.PutNextEntry(new ZipEntry(relativeName + "/"));
                         zipStream.Flush();
                     }
                     else
                     {
-                        // Using GetFileName makes the result compatible with XP
+                        // A relative name makes the result compatible with XP
                         // as the resulting path is not absolute.
-                        zipEntry = new ZipEntry(Path.GetFileName(filename));
+                        zipEntry = new ZipEntry(relativeName);
 
                         zipStream.PutNextEntry(zipEntry);
 
@@ -117,6 +133,11 @@ namespace sauv_bd
             catch (Exception e)
             {
                 Console.WriteLine(e.ToString());
+            }
+            finally
+            {
+                sourceStream?.Close();
+                zipStream?.Close();
             }
 
             return isOK;

@@ -32,6 +32,8 @@ namespace sauv_bd
 
         // VARIABLES
         private List<Tuple<string, int>> liste_erreur_lors_de_la_sauvegarde = new List<Tuple<string, int>>();
+        // La liste est modifiée par le thread de la sauvegarde et par le thread UI
+        private readonly object verrou_erreurs = new object();
 
         // Backup est effectué dans un thread pour ne pas bloquer l'application
         Thread _backgroundThread;
@@ -46,6 +48,7 @@ namespace sauv_bd
         private const string folder_archive = @"C:\gc\archives\";
 
         private bool sauvegarde_archive = false;
+        private string erreur_replication_archive = ""; // dernier échec (dossier ou envoi) de la réplication des archives
 
         private const int delai_timer_premier_check_sauvegarde = 5000;
         private int delai_premier_sauv = 30000;
@@ -355,7 +358,10 @@ namespace sauv_bd
                     // Recuperation du catalogue en cours
                     string catalogue = liste_catalogue[i].Nom;
 
-                    liste_erreur_lors_de_la_sauvegarde.Add(new Tuple<string, int>("", i));
+                    lock (verrou_erreurs)
+                    {
+                        liste_erreur_lors_de_la_sauvegarde.Add(new Tuple<string, int>("", i));
+                    }
 
                     const string mssql = "sql";
                     ClassBD clcatalogue = new ClassBD(mssql, catalogue, Form_param.bdd_serveur, Form_param.bdd_instance);
@@ -377,9 +383,9 @@ namespace sauv_bd
 
                                 clcatalogue.Cmd.CommandText = requete_select;
                                 clcatalogue.DataAdapter.SelectCommand = clcatalogue.Cmd;
-                                clcatalogue.DataAdapter.Fill(dtSociete);
+                                int nb_lignes_societe = clcatalogue.DataAdapter.Fill(dtSociete);
 
-                                if (dtSociete == null || dtSociete.Rows.Count <= 0)
+                                if (dtSociete == null || nb_lignes_societe <= 0)
                                 {
                                     Ecrire_journal_UI(false, "Impossible de récupérer le soc_id dans la BD " + catalogue + ".");
 
@@ -394,9 +400,11 @@ namespace sauv_bd
                                 }
                                 else
                                 {
-                                    liste_soc_id.Add(dtSociete.Rows[i]["soc_id"].ToString());
-                                    liste_soc_nom.Add(dtSociete.Rows[i]["soc_nom_courant"].ToString());
-                                    liste_soc_raison.Add(dtSociete.Rows[i]["soc_raison_sociale"].ToString());
+                                    // 1re ligne lue dans ce catalogue (la table garde celles des catalogues précédents)
+                                    DataRow ligne_societe = dtSociete.Rows[dtSociete.Rows.Count - nb_lignes_societe];
+                                    liste_soc_id.Add(ligne_societe["soc_id"].ToString());
+                                    liste_soc_nom.Add(ligne_societe["soc_nom_courant"].ToString());
+                                    liste_soc_raison.Add(ligne_societe["soc_raison_sociale"].ToString());
                                 }
                             }
                             catch (Exception)
@@ -589,7 +597,7 @@ namespace sauv_bd
                     #region Resync
                     // On ne peut ne pas rentrer dans les conditions. On appel la méthode Sauvegarde_Resync avec
                     // les variables retournées/initilisées.
-                    BeginInvoke(new MyDelegate(Sauvegarde_Resync), new object[] { catalogue, pbdd_NomSauvegarde,
+                    BeginInvoke(new MyDelegate(Sauvegarde_Resync), new object[] { i, catalogue, pbdd_NomSauvegarde,
                     mbdd_RetourBackup, mbdd_RetourCompression, mbdd_RetourCryptage,
                     mbdd_RetourFtp_upload, mbdd_RetourCopie_locale});
                     #endregion
@@ -792,7 +800,7 @@ namespace sauv_bd
         /// Méthode qui reprend sur le thread UI les résultats de la sauvegarde d'un catalogue
         /// (valeurs retournées par la sauvegarde asynchrone).
         /// </summary>
-        private void Sauvegarde_Resync(string catalogue, string pbdd_NomSauvegarde,
+        private void Sauvegarde_Resync(int id_catalogue, string catalogue, string pbdd_NomSauvegarde,
                                     bool pBackupOK, bool pCompressionOK, bool pCryptageOK,
                                     string pbdd_Ftp_upload, string pbdd_copie_locale)
         {
@@ -810,7 +818,7 @@ namespace sauv_bd
                     // backup
                     if (pBackupOK == false)
                     {
-                        if (string.IsNullOrEmpty(RecupErreur_Catalogue_en_cours(Id_catalogue_en_cours)))
+                        if (string.IsNullOrEmpty(RecupErreur_Catalogue_en_cours(id_catalogue)))
                         {
                             Ecrire_journal_UI(pBackupOK, "Base de donnée " + catalogue + " Echec de la récupération des données");
                             mAlert_Message_Erreur += "\n" + " -> Base de donnée " + catalogue + " Echec de la récupération des données\n" +
@@ -818,11 +826,11 @@ namespace sauv_bd
 
                             string texte_erreur = "Base de donnée " + catalogue + " Echec de la récupération des données";
 
-                            AjouterErreur(texte_erreur, Id_catalogue_en_cours);
+                            AjouterErreur(texte_erreur, id_catalogue);
                         }
                         else
                         {
-                            string erreur_retour = RecupErreur_Catalogue_en_cours(Id_catalogue_en_cours);
+                            string erreur_retour = RecupErreur_Catalogue_en_cours(id_catalogue);
 
                             Ecrire_journal_UI(pBackupOK, erreur_retour);
                             mAlert_Message_Erreur += "\n" + " -> " + erreur_retour;
@@ -837,7 +845,7 @@ namespace sauv_bd
 
                         string texte_erreur = "Base de donnée " + catalogue + " Echec de la compression des données";
 
-                        AjouterErreur(texte_erreur, Id_catalogue_en_cours);
+                        AjouterErreur(texte_erreur, id_catalogue);
                     }
 
                     // Crypter
@@ -848,7 +856,7 @@ namespace sauv_bd
 
                         string texte_erreur = "Base de donnée " + catalogue + " Echec du cryptage des données";
 
-                        AjouterErreur(texte_erreur, Id_catalogue_en_cours);
+                        AjouterErreur(texte_erreur, id_catalogue);
                     }
                     else
                     {
@@ -868,7 +876,7 @@ namespace sauv_bd
 
                                 string texte_erreur = "Base de donnée " + catalogue + " transfert FTP: " + pbdd_Ftp_upload;
 
-                                AjouterErreur(texte_erreur, Id_catalogue_en_cours);
+                                AjouterErreur(texte_erreur, id_catalogue);
                             }
                         }
 
@@ -887,7 +895,7 @@ namespace sauv_bd
 
                                 string texte_erreur = "Base de donnée " + catalogue + " copie locale : " + pbdd_copie_locale;
 
-                                AjouterErreur(texte_erreur, Id_catalogue_en_cours);
+                                AjouterErreur(texte_erreur, id_catalogue);
                             }
                         }
                     }
@@ -1137,7 +1145,7 @@ namespace sauv_bd
                     bool mIs_donnees_images = liste_catalogue[i].Nom.ToLowerInvariant() == "donnees_images";
                     if (mIs_donnees_images == true && string.IsNullOrEmpty(mess_erreur))
                     {
-                        return;
+                        continue;
                     }
 
                     if (!short.TryParse(mSociete_soc_id, out short soc_id))
@@ -1181,6 +1189,10 @@ namespace sauv_bd
                     {
                         MessageBox.Show("Une erreur est survenue lors de l'envoi des informations de sauvegarde vers le serveur.\n" + e.ToString(), "sauvegarde v." + System.Reflection.Assembly.GetEntryAssembly().GetName().Version.ToString());
                     }
+                    finally
+                    {
+                        httpClient.Dispose();
+                    }
                 }
             }
             catch(Exception)
@@ -1221,17 +1233,20 @@ namespace sauv_bd
         {
             try
             {
-                Tuple<string, int> tuple_existant = liste_erreur_lors_de_la_sauvegarde.FirstOrDefault(x => x.Item2 == id_catalogue_en_cours);
-
-                if (tuple_existant != null)
+                lock (verrou_erreurs)
                 {
-                    var id_tuple = liste_erreur_lors_de_la_sauvegarde.IndexOf(tuple_existant);
+                    Tuple<string, int> tuple_existant = liste_erreur_lors_de_la_sauvegarde.FirstOrDefault(x => x.Item2 == id_catalogue_en_cours);
 
-                    liste_erreur_lors_de_la_sauvegarde[id_tuple] = new Tuple<string, int>(texte_erreur, id_catalogue_en_cours);
-                }
-                else
-                {
-                    liste_erreur_lors_de_la_sauvegarde.Add(new Tuple<string, int>(texte_erreur, id_catalogue_en_cours));
+                    if (tuple_existant != null)
+                    {
+                        var id_tuple = liste_erreur_lors_de_la_sauvegarde.IndexOf(tuple_existant);
+
+                        liste_erreur_lors_de_la_sauvegarde[id_tuple] = new Tuple<string, int>(texte_erreur, id_catalogue_en_cours);
+                    }
+                    else
+                    {
+                        liste_erreur_lors_de_la_sauvegarde.Add(new Tuple<string, int>(texte_erreur, id_catalogue_en_cours));
+                    }
                 }
             }
             catch (Exception ex)
@@ -1245,15 +1260,18 @@ namespace sauv_bd
         {
             try
             {
-                Tuple<string, int> tuple_existant = liste_erreur_lors_de_la_sauvegarde.FirstOrDefault(x => x.Item2 == id_catalogue_en_cours);
+                lock (verrou_erreurs)
+                {
+                    Tuple<string, int> tuple_existant = liste_erreur_lors_de_la_sauvegarde.FirstOrDefault(x => x.Item2 == id_catalogue_en_cours);
 
-                if (tuple_existant != null)
-                {
-                    return tuple_existant.Item1 ?? null;
-                }
-                else
-                {
-                    return null;
+                    if (tuple_existant != null)
+                    {
+                        return tuple_existant.Item1 ?? null;
+                    }
+                    else
+                    {
+                        return null;
+                    }
                 }
             }
             catch (Exception ex)
@@ -1334,6 +1352,7 @@ namespace sauv_bd
                     {
                         Console.WriteLine(iox.Message);
                         Log_BraleZo.Instance.Log("[Sauvegarde][Local][Copie] Erreur de copie : " + iox.ToString());
+                        mMessageErreur = "Erreur de copie : " + iox.Message;
                     }
                 }
                 else
@@ -1343,9 +1362,9 @@ namespace sauv_bd
                     mMessageErreur = "Espace de stockage insuffisant";
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-
+                mMessageErreur = "Erreur de copie : " + ex.Message;
             }
 
             return mMessageErreur;
@@ -1381,7 +1400,7 @@ namespace sauv_bd
 
         private void Supprimer_ancienne_sauvegarde_local()
         {
-            if (Form_param.backup_nbJourSuppr >= 0)
+            if (Form_param.backup_nbJourSuppr > 0)
             {
                 try
                 {
@@ -1519,7 +1538,7 @@ namespace sauv_bd
                     {
                         Log_BraleZo.Instance.Log("[Sauvegarde][FTP][Nettoyage] Erreur : " + ex.ToString());
                         FtpWebResponse response = (FtpWebResponse)ex.Response;
-                        Log_BraleZo.Instance.Log("[Sauvegarde][FTP][Nettoyage] FTPErreur : " + response.StatusDescription);
+                        Log_BraleZo.Instance.Log("[Sauvegarde][FTP][Nettoyage] FTPErreur : " + response?.StatusDescription);
                     }
                 }
             }
@@ -1545,7 +1564,7 @@ namespace sauv_bd
             catch (WebException ex)
             {
                 FtpWebResponse response = (FtpWebResponse)ex.Response;
-                if (response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
+                if (response != null && response.StatusCode == FtpStatusCode.ActionNotTakenFileUnavailable)
                 {
                     if (response.StatusDescription == "550 Can't create directory: File exists\r\n")
                     {
@@ -1564,7 +1583,7 @@ namespace sauv_bd
                     Log_BraleZo.Instance.Log("[Sauvegarde][FTP][Directory] Erreur : " + ex.ToString());
                     retour = ex.Message;
                 }
-                response.Close();
+                response?.Close();
             }
 
             return retour;
@@ -1647,10 +1666,10 @@ namespace sauv_bd
                         {
                             FtpWebResponse response = (FtpWebResponse)ex.Response;
 
-                            function_reponse = "Upload Fichier - Erreur Upload FTP : " + response.StatusDescription;
+                            function_reponse = "Upload Fichier - Erreur Upload FTP : " + (response?.StatusDescription ?? ex.Message);
                             if (ecrire_dans_journal)
                             {
-                                Log_BraleZo.Instance.Log("[Sauvegarde][FTP][Upload] Erreur : " + response.StatusDescription + "\n\n" + ex.ToString());
+                                Log_BraleZo.Instance.Log("[Sauvegarde][FTP][Upload] Erreur : " + response?.StatusDescription + "\n\n" + ex.ToString());
                             }
                         }
                     }
@@ -1768,7 +1787,7 @@ namespace sauv_bd
 
                 return true;
             }
-            catch (HttpRequestException)
+            catch (Exception ex) when (ex is HttpRequestException || ex is TaskCanceledException)
             {
                 Log_BraleZo.Instance.Log("[Sauvegarde][FTP] Erreur : Pas de connexion Internet");
                 return false;
@@ -2417,9 +2436,13 @@ namespace sauv_bd
                 if (Form_param.sauvegarde_ftp && Directory.Exists(folder_archive))
                 {
                     sauvegarde_archive = true;
+                    erreur_replication_archive = "";
                     Update_sous_dossier_Archive_Cloud(""); // Lit le repertoire local et le compare avec celui deja present sur le cloud
-                    retour = "OK";
-                    Log_BraleZo.Instance.Log("[Sauvegarde][Archive][Replication] Dossier Archive à jour");
+                    retour = erreur_replication_archive == "" ? "OK" : erreur_replication_archive;
+                    if (retour == "OK")
+                    {
+                        Log_BraleZo.Instance.Log("[Sauvegarde][Archive][Replication] Dossier Archive à jour");
+                    }
                 }
                 else
                 {
@@ -2588,6 +2611,7 @@ namespace sauv_bd
                 if (retour != "OK")
                 {
                     Log_BraleZo.Instance.Log("[Sauvegarde][Archive][Fichiers] Aucune archive présente localement");
+                    erreur_replication_archive = retour;
                     return;
                 }
 
@@ -2686,8 +2710,12 @@ namespace sauv_bd
                                     Log_BraleZo.Instance.Log("[Sauvegarde][Archive][Fichiers] L'archive suivante doit être compressée/cryptée/Uploadée sur le cloud: " + Item);
                                 }
 
-                                Upload_FTP_Fichier_Archive(Item, folder_local_path, folder_cloud_upload_path, 
+                                string retour_upload = Upload_FTP_Fichier_Archive(Item, folder_local_path, folder_cloud_upload_path, 
                                                                        Form_param.debug_log_detail ? iteration.ToString(): "", Form_param.debug_log_detail ? sortie.ToString() : "");
+                                if (retour_upload != "" && retour_upload != "OK")
+                                {
+                                    erreur_replication_archive = retour_upload;
+                                }
                                 iteration++;
                             }
                         }
@@ -2719,6 +2747,10 @@ namespace sauv_bd
                             Update_sous_dossier_Archive_Cloud(pathdir);
                         }
                     }
+                }
+                else
+                {
+                    erreur_replication_archive = create_result;
                 }
             }
             catch(Exception ex)
@@ -2760,7 +2792,7 @@ namespace sauv_bd
 
         }
 
-        public delegate void MyDelegate(string catalogue, string pbdd_NomSauvegarde, bool pbdd_Backup, bool pbdd_CompressionOK, bool pbdd_CryptageOK, string pbdd_Ftp_upload, string pbdd_copie_locale);
+        public delegate void MyDelegate(int id_catalogue, string catalogue, string pbdd_NomSauvegarde, bool pbdd_Backup, bool pbdd_CompressionOK, bool pbdd_CryptageOK, string pbdd_Ftp_upload, string pbdd_copie_locale);
         public delegate void MyDelegateArchive(string retour_sauv_archive);
         public delegate void MyDelegateDossier(bool dossier_RetourCompression, bool dossier_RetourCryptage, string dossier_RetourFtp_upload, string dossier_RetourCopie_locale);
         public delegate void MyDelegateJournal(string retour_sauv_journal);

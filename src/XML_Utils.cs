@@ -64,7 +64,7 @@ namespace sauv_bd
             {
 
                 formatter = new BinaryFormatter();
-                fileStream = new FileStream(pNom_Fichier_BIN, FileMode.OpenOrCreate, FileAccess.Write);
+                fileStream = new FileStream(pNom_Fichier_BIN, FileMode.Create, FileAccess.Write);
 
                 formatter.Serialize(fileStream, pData);
 
@@ -99,10 +99,12 @@ namespace sauv_bd
                     return null;
                 }
                 var deserializer = new XmlSerializer(typeof(T));
-                var reader = new StreamReader(filePath);
-                var obj = deserializer.Deserialize(reader) as T;
-                reader.Close();
-                return obj;
+                using (var reader = new StreamReader(filePath))
+                {
+                    var obj = deserializer.Deserialize(reader) as T;
+                    reader.Close();
+                    return obj;
+                }
             }
             catch (Exception)
             {

@@ -3,6 +3,9 @@ using System;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading.Tasks;
 using System.Windows.Forms;
 using Xunit;
 
@@ -103,6 +106,12 @@ namespace sauv_bd.Tests
                     if (!fichier.Contains("recente"))
                         File.SetLastWriteTime(Path.Combine(copies, fichier), DateTime.Now.AddDays(-31));
                 }
+                // 0 jour : pas de nettoyage, comme sur le serveur FTP
+                Form_param.backup_nbJourSuppr = 0;
+                Banc.Appeler(form, "Supprimer_ancienne_sauvegarde_local");
+                Assert.Equal(4, Directory.GetFiles(copies).Length);
+
+                Form_param.backup_nbJourSuppr = 30;
                 Banc.Appeler(form, "Supprimer_ancienne_sauvegarde_local");
 
                 Assert.Equal(new[] { "ancien.txt", "sauv_recente.gz.cr" }, Directory.GetFiles(copies).Select(Path.GetFileName).OrderBy(n => n));
@@ -126,6 +135,12 @@ namespace sauv_bd.Tests
                 Assert.Equal("OK", Banc.Appeler(form, "Replication_Dossier_Archive"));
                 Assert.Equal("déjà envoyée", File.ReadAllText(Path.Combine(cloud, "caisse.zip.cr")));
                 Assert.True(File.Exists(Path.Combine(cloud, "nouvelle.gz.cr")));
+
+                // Un envoi refusé par le serveur (dossier où l'utilisateur FTP ne peut pas écrire) : la réplication est en échec
+                Directory.CreateDirectory(Banc.Archives + @"2025\");
+                File.WriteAllText(Banc.Archives + @"2025\" + "fevrier.zip", "archive");
+                Directory.CreateDirectory(Path.Combine(cloud, "2025"));
+                Assert.StartsWith("Upload archive - Erreur Upload FTP", (string)Banc.Appeler(form, "Replication_Dossier_Archive"));
             }
         }
 
@@ -199,13 +214,39 @@ namespace sauv_bd.Tests
                 Assert.Contains("\"Dcs_ok\":\"N\",\"Dcs_erreur\":\"Impossible de se connecter à la base de donnée catalogue_inconnu. Sauvegarde annulée. [Login FTP: sauvbd]\"", json);
                 form.Dispose();
 
-                // BACKUP DATABASE en échec : le message du serveur dans la grille et dans l'alerte
+                // BACKUP DATABASE en échec, suivi d'un autre catalogue : le message du serveur dans la grille et dans l'alerte
                 File.WriteAllText(Banc.Base("test_donnees_images_corrompue"), "pas une base SQLite");
-                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_local = true; }, "test_donnees_images_corrompue");
+                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_local = true; }, "test_donnees_images_corrompue", Banc.Catalogue);
                 banc.Demarrer();
                 banc.Sauvegarder();
-                Assert.StartsWith("Echec file is not a database", banc.Lignes_grille().Single());
+                Assert.StartsWith("Echec file is not a database", banc.Lignes_grille().First());
+                Assert.Contains("OK Base de donnée " + Banc.Catalogue + " copie locale réussi ", banc.Lignes_grille());
                 Assert.Contains("file is not a database", Banc.Prive<TextBox>(Application.OpenForms.OfType<Alert_Erreur_Form>().Single(), "textBox_message").Text);
+            }
+        }
+
+        [Fact]
+        public void Connexion_Internet_trop_lente()
+        {
+            using (var banc = new Banc())
+            {
+                var form = banc.Demarrer();
+                // Un proxy qui ne répond jamais : le délai de 10 s de la vérification est dépassé
+                var muet = new TcpListener(IPAddress.Loopback, 0);
+                muet.Start();
+                string proxy = Environment.GetEnvironmentVariable("http_proxy");
+                Environment.SetEnvironmentVariable("http_proxy", "http://127.0.0.1:" + ((IPEndPoint)muet.LocalEndpoint).Port);
+                try
+                {
+                    var verification = (Task<bool>)Banc.Appeler(form, "IsConnectedToInternet");
+                    Banc.Pomper(() => verification.IsCompleted, 30);
+                    Assert.False(verification.Result);
+                }
+                finally
+                {
+                    Environment.SetEnvironmentVariable("http_proxy", proxy);
+                    muet.Stop();
+                }
             }
         }
 

@@ -49,11 +49,13 @@ namespace sauv_bd.Tests
         {
             using (var banc = new Banc())
             {
-                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_ftp = true; p.sauvegarde_local = true; }, Banc.Catalogue, Banc.Images);
+                // Une quote dans le nom du catalogue (et donc du fichier) ne casse pas le BACKUP DATABASE
+                File.Copy(Banc.Base(Banc.Catalogue), Banc.Base("test_l'atelier"), true);
+                banc.Parametrer(p => { p.sauvegarde_bdd = true; p.sauvegarde_ftp = true; p.sauvegarde_local = true; }, Banc.Catalogue, Banc.Images, "test_l'atelier");
                 banc.Demarrer();
                 banc.Sauvegarder();
 
-                foreach (string catalogue in new[] { Banc.Catalogue, Banc.Images })
+                foreach (string catalogue in new[] { Banc.Catalogue, Banc.Images, "test_l'atelier" })
                 {
                     Assert.Contains("OK Base de donnée " + catalogue + " Upload  réussie ", banc.Lignes_grille());
                     Assert.Contains("OK Base de donnée " + catalogue + " copie locale réussi ", banc.Lignes_grille());
@@ -101,6 +103,12 @@ namespace sauv_bd.Tests
                 string tar = Encoding.UTF8.GetString(Banc.Dechiffrer(copie));
                 Assert.Contains("sous/facture.txt", tar);
                 Assert.Contains("contenu du dossier sauvegardé", tar);
+
+                // Dossier disparu : une ligne d'échec, et la suite de la sauvegarde a lieu
+                Form_param.chemin_dossier = Path.Combine(banc.Travail, "absent");
+                banc.Sauvegarder();
+                Assert.Contains("Echec Echec de la compression des données", banc.Lignes_grille());
+                Assert.Equal(2, File.ReadAllLines(Log_BraleZo.logFilePath).Count(l => l.Contains("[Sauvegarde] Sauvegarde complète terminée")));
             }
         }
 
@@ -154,15 +162,24 @@ namespace sauv_bd.Tests
         {
             using (var banc = new Banc())
             {
+                // donnees_images (sans compte rendu quand il réussit), puis un catalogue avec sa propre société
+                Banc.Python("import sqlite3,sys\n" +
+                            "sqlite3.connect(sys.argv[1]+'/donnees_images.db').executescript('CREATE TABLE IF NOT EXISTS images (id INTEGER)')\n" +
+                            "b=sqlite3.connect(sys.argv[1]+'/test_autre.db')\n" +
+                            "b.executescript('DROP TABLE IF EXISTS societe; CREATE TABLE societe (soc_id INTEGER, soc_nom_courant TEXT, soc_raison_sociale TEXT);" +
+                            "INSERT INTO societe VALUES (8, \"Autre Soc\", \"Autre societe\");')\n", Path.Combine(Banc.Dossier, "bases"));
                 int avant = Banc.Nombre_comptes_rendus();
-                banc.Parametrer(p => p.sauvegarde_ftp = true, Banc.Catalogue);
+                banc.Parametrer(p => p.sauvegarde_ftp = true, Banc.Catalogue, "donnees_images", "test_autre");
                 banc.Demarrer();
                 banc.Sauvegarder();
 
-                string json = Banc.Compte_rendu_suivant(avant);
-                Assert.Equal(avant + 1, Banc.Nombre_comptes_rendus());
+                string json = Banc.Compte_rendu_suivant(avant), autre = Banc.Compte_rendu_suivant(avant + 1);
+                Assert.Equal(avant + 2, Banc.Nombre_comptes_rendus());
                 Assert.Contains("\"Dcs_soc_id\":7,", json);
                 Assert.Contains("\"Dcs_ok\":\"O\",\"Dcs_erreur\":\"\",\"Dcs_soc_nom\":\"Test Soc\",\"Dcs_soc_raison\":\"Societe de test\",\"Dcs_version\":0", json);
+                Assert.Contains("\"Dcs_soc_id\":8,", autre);
+                Assert.Contains("\"Dcs_ok\":\"O\",\"Dcs_erreur\":\"\",\"Dcs_soc_nom\":\"Autre Soc\"", autre);
+                Assert.Empty(banc.Dialogues);
             }
         }
 

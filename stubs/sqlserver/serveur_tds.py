@@ -9,8 +9,11 @@
 #   - <dossier>/<catalogue>.db est la base « Initial Catalog=<catalogue> » ;
 #   - tout login SQL est accepté ; une base sans fichier -> erreur 4060 ;
 #   - "BACKUP DATABASE [x] TO DISK = N'<chemin>' WITH INIT" copie x.db vers
-#     <chemin> par l'API de sauvegarde de sqlite3 ;
-#   - tout autre lot SQL est exécuté par sqlite3, colonnes renvoyées en NVARCHAR.
+#     <chemin> par l'API de sauvegarde de sqlite3 (x et <chemin> peuvent être
+#     des paramètres @nom) ;
+#   - tout autre lot SQL est exécuté par sqlite3, colonnes renvoyées en NVARCHAR ;
+#   - une commande avec paramètres arrive en RPC sp_executesql (paramètres
+#     chaînes et entiers seulement).
 # Bibliothèque standard uniquement.
 
 import os
@@ -23,12 +26,13 @@ import threading
 import urllib.parse
 
 # Types de paquets TDS
-SQL_BATCH, ATTENTION, TRANS_MGR, LOGIN7, PRELOGIN, REPLY = 0x01, 0x06, 0x0E, 0x10, 0x12, 0x04
+SQL_BATCH, RPC, ATTENTION, TRANS_MGR, LOGIN7, PRELOGIN, REPLY = 0x01, 0x03, 0x06, 0x0E, 0x10, 0x12, 0x04
 # Bits d'état DONE
 DONE_FINAL, DONE_ERROR, DONE_COUNT, DONE_ATTN = 0x0000, 0x0002, 0x0010, 0x0020
 
 NOM_SERVEUR = "serveur_tds"
-RE_BACKUP = re.compile(r"^\s*BACKUP\s+DATABASE\s+\[?([^\]\s]+)\]?\s+TO\s+DISK\s*=\s*N?'((?:[^']|'')*)'",
+COLLATION = bytes([0x09, 0x04, 0xD0, 0x00, 0x34])  # LCID 0x0409, sans casse ni accents, tri 52
+RE_BACKUP = re.compile(r"^\s*BACKUP\s+DATABASE\s+(?:@(\w+)|\[?([^\]\s]+)\]?)\s+TO\s+DISK\s*=\s*(?:@(\w+)|N?'((?:[^']|'')*)')",
                        re.IGNORECASE | re.DOTALL)
 
 _spid_suivant = [51]
@@ -74,7 +78,7 @@ def jetons_resultat(noms, lignes):
     for nom in noms:
         # type utilisateur, drapeaux (nullable), NVARCHAR, longueur max, collation, nom
         sortie.append(struct.pack("<IH", 0, 0x0001) + b"\xE7" + struct.pack("<H", 8000)
-                      + bytes([0x09, 0x04, 0xD0, 0x00, 0x34]) + b_varchar(nom or ""))
+                      + COLLATION + b_varchar(nom or ""))
     for ligne in lignes:
         sortie.append(b"\xD1")
         for valeur in ligne:
@@ -86,6 +90,47 @@ def jetons_resultat(noms, lignes):
             octets = str(valeur)[:4000].encode("utf-16-le")  # limite de NVARCHAR(4000)
             sortie.append(struct.pack("<H", len(octets)) + octets)
     return b"".join(sortie)
+
+
+def lire_parametre(corps, position):
+    """Un paramètre RPC : nom, état, TYPE_INFO puis valeur ; rend (nom, valeur, position suivante)."""
+    longueur = corps[position]
+    nom = corps[position + 1:position + 1 + 2 * longueur].decode("utf-16-le")
+    position += 2 + 2 * longueur  # nom puis octet d'état
+    type_ = corps[position]
+    position += 1
+    if type_ == 0x26:  # INTN
+        taille = corps[position + 1]
+        valeur = int.from_bytes(corps[position + 2:position + 2 + taille], "little", signed=True) if taille else None
+        return nom, valeur, position + 2 + taille
+    if type_ in (0x63, 0x23):  # NTEXT, TEXT : longueur sur 4 octets
+        position += 4 + 5  # longueur max, collation
+        taille = struct.unpack("<i", corps[position:position + 4])[0]
+        nul = taille < 0
+        donnees, position = corps[position + 4:position + 4 + max(taille, 0)], position + 4 + max(taille, 0)
+    elif type_ in (0xE7, 0xEF, 0xA7, 0xAF):  # NVARCHAR, NCHAR, VARCHAR, CHAR
+        maximum = struct.unpack("<H", corps[position:position + 2])[0]
+        position += 2 + 5  # longueur max, collation
+        if maximum == 0xFFFF:  # (MAX) : morceaux PLP
+            taille = struct.unpack("<Q", corps[position:position + 8])[0]
+            nul = taille == 0xFFFFFFFFFFFFFFFF
+            position += 8
+            donnees = b""
+            while not nul:
+                morceau = struct.unpack("<I", corps[position:position + 4])[0]
+                position += 4
+                if morceau == 0:
+                    break
+                donnees, position = donnees + corps[position:position + morceau], position + morceau
+        else:
+            taille = struct.unpack("<H", corps[position:position + 2])[0]
+            nul = taille == 0xFFFF
+            donnees, position = corps[position + 2:position + 2 + taille % 0xFFFF], position + 2 + taille % 0xFFFF
+    else:
+        raise ValueError("Type de paramètre 0x%02X non géré par la doublure" % type_)
+    if nul:
+        return nom, None, position
+    return nom, donnees.decode("utf-16-le" if type_ in (0xE7, 0xEF, 0x63) else "cp1252"), position
 
 
 # ---------- une connexion cliente ----------
@@ -143,6 +188,9 @@ class Connexion(socketserver.BaseRequestHandler):
                     self.reinitialiser_si_demande(statut)
                     entetes = struct.unpack("<I", corps[:4])[0]  # ALL_HEADERS
                     self.envoyer(self.executer(corps[entetes:].decode("utf-16-le", "replace")))
+                elif type_ == RPC:
+                    self.reinitialiser_si_demande(statut)
+                    self.envoyer(self.rpc(corps))
                 elif type_ == TRANS_MGR:
                     self.reinitialiser_si_demande(statut)
                     self.envoyer(self.transaction(corps))
@@ -180,7 +228,9 @@ class Connexion(socketserver.BaseRequestHandler):
             self.envoyer(jeton_erreur(4060, message, classe=11) + jeton_done(DONE_ERROR))
             return False
         self.base = sqlite3.connect(chemin, isolation_level=None)  # transactions gérées à la main
-        reponse = (jeton_envchange(1, b_varchar(catalogue), b_varchar("master")) + jeton_loginack()
+        # base, collation par défaut (que le client met sur ses paramètres chaînes), puis taille de paquet
+        reponse = (jeton_envchange(1, b_varchar(catalogue), b_varchar("master"))
+                   + jeton_envchange(7, b"\x05" + COLLATION, b"\x00") + jeton_loginack()
                    + jeton_envchange(4, b_varchar(str(taille)), b_varchar(str(self.taille_paquet)))
                    + jeton_done(DONE_FINAL))
         self.envoyer(reponse)
@@ -212,13 +262,37 @@ class Connexion(socketserver.BaseRequestHandler):
         except sqlite3.Error as e:
             return jeton_erreur(50000, str(e)) + jeton_done(DONE_ERROR)
 
-    def executer(self, texte):
+    def rpc(self, corps):
+        """sp_executesql : @stmt, @params puis les valeurs nommées ; la réponse finit par RETURNSTATUS et DONEPROC."""
+        position = struct.unpack("<I", corps[:4])[0]  # ALL_HEADERS
+        longueur = struct.unpack("<H", corps[position:position + 2])[0]
+        if longueur == 0xFFFF:  # procédure désignée par son numéro (10 : sp_executesql)
+            procedure, position = struct.unpack("<H", corps[position + 2:position + 4])[0], position + 4
+        else:
+            procedure, position = corps[position + 2:position + 2 + 2 * longueur].decode("utf-16-le"), position + 2 + 2 * longueur
+        position += 2  # options
+        parametres = []
+        try:
+            while position < len(corps):
+                nom, valeur, position = lire_parametre(corps, position)
+                parametres.append((nom, valeur))
+        except ValueError as e:
+            return jeton_erreur(50000, str(e)) + jeton_done(DONE_ERROR, jeton=0xFE)
+        if procedure not in (10, "sp_executesql") or not parametres:
+            return jeton_erreur(2812, "Procédure %s non gérée par la doublure" % procedure) + jeton_done(DONE_ERROR, jeton=0xFE)
+        reponse = self.executer(parametres[0][1], {nom.lstrip("@"): valeur for nom, valeur in parametres[2:]})
+        return reponse[:-13] + b"\x79" + struct.pack("<i", 0) + b"\xFE" + reponse[-12:]  # DONE (13 octets) -> DONEPROC
+
+    def executer(self, texte, valeurs=None):
+        valeurs = valeurs or {}
         sauvegarde = RE_BACKUP.match(texte)
         if sauvegarde:
-            return self.sauvegarder(sauvegarde.group(1), sauvegarde.group(2).replace("''", "'"))
+            catalogue = valeurs.get(sauvegarde.group(1)) if sauvegarde.group(1) else sauvegarde.group(2)
+            destination = valeurs.get(sauvegarde.group(3)) if sauvegarde.group(3) else sauvegarde.group(4).replace("''", "'")
+            return self.sauvegarder(catalogue or "", destination or "")
         try:
             try:
-                curseur = self.base.execute(texte)
+                curseur = self.base.execute(texte, valeurs)
             except sqlite3.ProgrammingError as e:
                 if "one statement" not in str(e):
                     raise

@@ -34,7 +34,10 @@ namespace BraleZo.BD
             {
                 bd.Cmd.Connection.Open();
                 bd.Cmd.CommandTimeout = 0; // pas de limite : une sauvegarde peut être longue
-                bd.Cmd.CommandText = "BACKUP DATABASE [" + catalogue + "] TO DISK = N'" + chemin + nom_fichier + "' WITH INIT";
+                // Noms passés en paramètres : une quote ou un crochet dans le catalogue ou le chemin ne change pas la commande
+                bd.Cmd.CommandText = "BACKUP DATABASE @catalogue TO DISK = @fichier WITH INIT";
+                bd.Cmd.Parameters.AddWithValue("@catalogue", catalogue);
+                bd.Cmd.Parameters.AddWithValue("@fichier", chemin + nom_fichier);
                 bd.Cmd.ExecuteNonQuery();
                 return true;
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -11,7 +12,8 @@ namespace BraleZo.Outils
     /// </summary>
     public static class Securite
     {
-        private const string mot_de_passe = "SauvBD-BraleZo#Cr2020";
+        // Réglage mdp_cryptage de sauv_bd.exe.config : le même pour crypter et décrypter
+        private static string mot_de_passe => ConfigurationManager.AppSettings["mdp_cryptage"];
         private const string sel = "BraleZo.Sauvegarde";
         private const int iterations = 10000;
         // En-tête des fichiers cryptés : un fichier qui ne l'a pas n'est pas des nôtres
