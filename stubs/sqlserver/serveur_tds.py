@@ -13,7 +13,7 @@
 #     des paramètres @nom) ;
 #   - tout autre lot SQL est exécuté par sqlite3, colonnes renvoyées en NVARCHAR ;
 #   - une commande avec paramètres arrive en RPC sp_executesql (paramètres
-#     chaînes et entiers seulement).
+#     NVARCHAR(n) seulement).
 # Bibliothèque standard uniquement.
 
 import os
@@ -93,44 +93,17 @@ def jetons_resultat(noms, lignes):
 
 
 def lire_parametre(corps, position):
-    """Un paramètre RPC : nom, état, TYPE_INFO puis valeur ; rend (nom, valeur, position suivante)."""
+    """Un paramètre RPC NVARCHAR (nom, état, TYPE_INFO, valeur) ; rend (nom, valeur, position suivante)."""
     longueur = corps[position]
     nom = corps[position + 1:position + 1 + 2 * longueur].decode("utf-16-le")
     position += 2 + 2 * longueur  # nom puis octet d'état
-    type_ = corps[position]
-    position += 1
-    if type_ == 0x26:  # INTN
-        taille = corps[position + 1]
-        valeur = int.from_bytes(corps[position + 2:position + 2 + taille], "little", signed=True) if taille else None
-        return nom, valeur, position + 2 + taille
-    if type_ in (0x63, 0x23):  # NTEXT, TEXT : longueur sur 4 octets
-        position += 4 + 5  # longueur max, collation
-        taille = struct.unpack("<i", corps[position:position + 4])[0]
-        nul = taille < 0
-        donnees, position = corps[position + 4:position + 4 + max(taille, 0)], position + 4 + max(taille, 0)
-    elif type_ in (0xE7, 0xEF, 0xA7, 0xAF):  # NVARCHAR, NCHAR, VARCHAR, CHAR
-        maximum = struct.unpack("<H", corps[position:position + 2])[0]
-        position += 2 + 5  # longueur max, collation
-        if maximum == 0xFFFF:  # (MAX) : morceaux PLP
-            taille = struct.unpack("<Q", corps[position:position + 8])[0]
-            nul = taille == 0xFFFFFFFFFFFFFFFF
-            position += 8
-            donnees = b""
-            while not nul:
-                morceau = struct.unpack("<I", corps[position:position + 4])[0]
-                position += 4
-                if morceau == 0:
-                    break
-                donnees, position = donnees + corps[position:position + morceau], position + morceau
-        else:
-            taille = struct.unpack("<H", corps[position:position + 2])[0]
-            nul = taille == 0xFFFF
-            donnees, position = corps[position + 2:position + 2 + taille % 0xFFFF], position + 2 + taille % 0xFFFF
-    else:
-        raise ValueError("Type de paramètre 0x%02X non géré par la doublure" % type_)
-    if nul:
-        return nom, None, position
-    return nom, donnees.decode("utf-16-le" if type_ in (0xE7, 0xEF, 0x63) else "cp1252"), position
+    if corps[position] != 0xE7 or corps[position + 1:position + 3] == b"\xFF\xFF":
+        raise ValueError("Paramètre %s : seuls les NVARCHAR(n) sont gérés par la doublure" % nom)
+    position += 1 + 2 + 5  # type, longueur max, collation
+    taille = struct.unpack("<H", corps[position:position + 2])[0]
+    if taille == 0xFFFF:  # NULL
+        return nom, None, position + 2
+    return nom, corps[position + 2:position + 2 + taille].decode("utf-16-le"), position + 2 + taille
 
 
 # ---------- une connexion cliente ----------
