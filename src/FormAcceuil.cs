@@ -28,7 +28,7 @@ namespace sauv_bd
     {
 
         // LIENS STATIC
-        private const string lien_sauvBD_xml = "http://www.backup-maj.example/AutoUpdate/SauvBD.xml";
+        private const string lien_sauvBD_xml = "https://www.backup-maj.example/AutoUpdate/SauvBD.xml";
 
         // VARIABLES
         private List<Tuple<string, int>> liste_erreur_lors_de_la_sauvegarde = new List<Tuple<string, int>>();

@@ -1,7 +1,8 @@
 #!/usr/bin/env bash
 # Starts, on 127.0.0.1, what sauv_bd talks to here (for stubs/demarrer.sh and .ci/run):
 #   - the SQL Server stand-in (stubs/sqlserver, port $PORT_SQL, one SQLite file per catalogue in $SAUVBD_DOSSIER/bases),
-#   - the internet stand-in (stubs/internet, port $PORT_WEB, files in $SAUVBD_DOSSIER/web),
+#   - the internet stand-in (stubs/internet, port $PORT_WEB, files in $SAUVBD_DOSSIER/web), HTTPS with a
+#     certificate for www.backup-maj.example made here and trusted by Mono in the user store of $XDG_CONFIG_HOME,
 #   - the real Pure-FTPd (port $PORT_FTP, user sauvbd / sauvbd, home $SAUVBD_DOSSIER/ftp holding files/),
 # and builds the Windows paths stand-in (stubs/winpaths) into $SAUVBD_DOSSIER/winpaths.so, C:\ being $WINPATHS_ROOT/c.
 # Usage: source stubs/serveurs.sh <dossier> ; arreter_serveurs stops them.
@@ -14,7 +15,11 @@ gcc -shared -fPIC -O2 -o "$WINPATHS_LIB" "$STUBS/winpaths/winpaths.c" -ldl
 
 LD_PRELOAD=$WINPATHS_LIB python3 "$STUBS/sqlserver/serveur_tds.py" "$PORT_SQL" "$SAUVBD_DOSSIER/bases" > "$SAUVBD_DOSSIER/sqlserver.log" 2>&1 &
 PIDS_SERVEURS=$!
-python3 "$STUBS/internet/serveur_web.py" "$PORT_WEB" "$SAUVBD_DOSSIER/web" > "$SAUVBD_DOSSIER/web.log" 2>&1 &
+export XDG_CONFIG_HOME=$SAUVBD_DOSSIER/config
+openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=www.backup-maj.example -addext subjectAltName=DNS:www.backup-maj.example \
+    -keyout "$SAUVBD_DOSSIER/web.key" -out "$SAUVBD_DOSSIER/web.crt" 2> /dev/null
+cert-sync --quiet --user "$SAUVBD_DOSSIER/web.crt" > /dev/null
+python3 "$STUBS/internet/serveur_web.py" "$PORT_WEB" "$SAUVBD_DOSSIER/web" "$SAUVBD_DOSSIER/web.crt" "$SAUVBD_DOSSIER/web.key" > "$SAUVBD_DOSSIER/web.log" 2>&1 &
 PIDS_SERVEURS="$PIDS_SERVEURS $!"
 
 # Pure-FTPd : un utilisateur virtuel dont le dossier est $SAUVBD_DOSSIER/ftp

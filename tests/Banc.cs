@@ -136,8 +136,8 @@ namespace sauv_bd.Tests
             Directory.CreateDirectory(dossier);
             File.WriteAllText(Path.Combine(dossier, "SauvBD.xml"),
                 "<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n<item>\n  <version>" + version + "</version>\n" +
-                "  <url>http://" + Maj + "/AutoUpdate/SauvBD_maj.exe</url>\n" +
-                "  <changelog>http://" + Maj + "/AutoUpdate/changelog.txt</changelog>\n  <mandatory>false</mandatory>\n</item>\n");
+                "  <url>https://" + Maj + "/AutoUpdate/SauvBD_maj.exe</url>\n" +
+                "  <changelog>https://" + Maj + "/AutoUpdate/changelog.txt</changelog>\n  <mandatory>false</mandatory>\n</item>\n");
             File.WriteAllLines(Path.Combine(dossier, "changelog.txt"), new[] { "Version " + version, "- sauvegarde plus rapide" });
             File.Copy(typeof(Banc).Assembly.Location, Path.Combine(dossier, "SauvBD_maj.exe"), true);
             string telecharge = Path.Combine(Path.GetTempPath(), "SauvBD_maj.exe");

@@ -384,6 +384,10 @@ namespace sauv_bd.Tests
 
                 Assert.Empty(banc.Dialogues);
                 Assert.True(File.Exists(telecharge));
+                // Demandes reçues par la doublure d'Internet : le serveur de mises à jour n'est joint qu'en HTTPS
+                string demandes = File.ReadAllText(Path.Combine(Banc.Dossier, "web.log"));
+                Assert.Contains("\"CONNECT " + Banc.Maj + ":443 ", demandes);
+                Assert.DoesNotContain("\"GET http://" + Banc.Maj, demandes);
             }
         }
 

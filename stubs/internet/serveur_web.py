@@ -5,14 +5,18 @@
 # for the maker's API (setting lien_api_sauvegarde). A GET for http://<host>/<path> returns the file
 # <dossier>/<host>/<path> (index.html for '/'), 404 when it is absent. A POST to
 # /api/DonneesClientSauvegarde appends its JSON body as one line to <dossier>/DonneesClientSauvegarde.txt
-# and answers 201.
-# Usage: python3 serveur_web.py <port> <dossier>
+# and answers 201. HTTPS goes through the proxy (CONNECT <host>:443): the tunnel is answered here, over TLS
+# with the certificate <certificat> (made by stubs/serveurs.sh), and serves the same files.
+# Usage: python3 serveur_web.py <port> <dossier> <certificat> <cle>
 import os
+import ssl
 import sys
 from http.server import BaseHTTPRequestHandler, ThreadingHTTPServer
 from urllib.parse import urlsplit
 
 DOSSIER = os.path.abspath(sys.argv[2])
+TLS = ssl.SSLContext(ssl.PROTOCOL_TLS_SERVER)
+TLS.load_cert_chain(sys.argv[3], sys.argv[4])
 
 
 class Gestionnaire(BaseHTTPRequestHandler):
@@ -31,6 +35,13 @@ class Gestionnaire(BaseHTTPRequestHandler):
             return self._repondre(404)
         with open(fichier, "rb") as f:
             self._repondre(200, f.read())
+
+    def do_CONNECT(self):
+        self.send_response(200, "Connection established")
+        self.end_headers()
+        self.request = TLS.wrap_socket(self.connection, server_side=True)
+        self.setup()
+        self.close_connection = False
 
     def do_POST(self):
         corps = self.rfile.read(int(self.headers.get("Content-Length", 0)))
