@@ -18,6 +18,7 @@ PIDS_SERVEURS=$!
 export XDG_CONFIG_HOME=$SAUVBD_DOSSIER/config
 openssl req -x509 -newkey rsa:2048 -nodes -days 30 -subj /CN=www.backup-maj.example -addext subjectAltName=DNS:www.backup-maj.example \
     -keyout "$SAUVBD_DOSSIER/web.key" -out "$SAUVBD_DOSSIER/web.crt" 2> /dev/null
+rm -rf "$XDG_CONFIG_HOME"/.mono/{certs,new-certs}   # le certificat de ce départ remplace celui d'un départ précédent
 cert-sync --quiet --user "$SAUVBD_DOSSIER/web.crt" > /dev/null
 python3 "$STUBS/internet/serveur_web.py" "$PORT_WEB" "$SAUVBD_DOSSIER/web" "$SAUVBD_DOSSIER/web.crt" "$SAUVBD_DOSSIER/web.key" > "$SAUVBD_DOSSIER/web.log" 2>&1 &
 PIDS_SERVEURS="$PIDS_SERVEURS $!"
