@@ -736,7 +736,7 @@ namespace sauv_bd
                 }
 
                 #region Resync
-                BeginInvoke(new MyDelegateArchive(SauvegardeArchive_Resync), new object[] { (string)retour_sauv_archive });
+                BeginInvoke(new MyDelegateArchive(SauvegardeArchive_Resync), new object[] { retour_sauv_archive });
                 #endregion
                 #endregion
 
@@ -776,7 +776,7 @@ namespace sauv_bd
                         }
 
                         #region Resync
-                        BeginInvoke(new MyDelegateArchive(SauvegardeJournal_Resync), new object[] { (string)mJournalLog_RetourFtp_Upload });
+                        BeginInvoke(new MyDelegateArchive(SauvegardeJournal_Resync), new object[] { mJournalLog_RetourFtp_Upload });
                         #endregion
                     }
                 }
@@ -1131,9 +1131,9 @@ namespace sauv_bd
                 {
                     string mess_erreur = RecupErreur_Catalogue_en_cours(i);
                     bool pb_details = string.IsNullOrEmpty(mess_erreur);
-                    string mSociete_soc_id = liste_soc_id[i] ?? null;
-                    string mSociete_nomCourant = liste_soc_nom[i] ?? null;
-                    string mSociete_raison = liste_soc_raison[i] ?? null;
+                    string mSociete_soc_id = liste_soc_id[i];
+                    string mSociete_nomCourant = liste_soc_nom[i];
+                    string mSociete_raison = liste_soc_raison[i];
 
                     if (mSociete_soc_id == "-1") // -1 renvoi si aucune société trouvée.
                     {
@@ -1266,7 +1266,7 @@ namespace sauv_bd
 
                     if (tuple_existant != null)
                     {
-                        return tuple_existant.Item1 ?? null;
+                        return tuple_existant.Item1;
                     }
                     else
                     {
