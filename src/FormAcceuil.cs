@@ -1775,10 +1775,10 @@ namespace sauv_bd
                 {
                     client.Timeout = TimeSpan.FromSeconds(10);
 
-                    using (HttpResponseMessage was = await client.GetAsync("http://www.google.com"))
+                    using (HttpResponseMessage response = await client.GetAsync("http://www.google.com"))
                     {
-                        was.EnsureSuccessStatusCode();
-                        if (!was.IsSuccessStatusCode)
+                        response.EnsureSuccessStatusCode();
+                        if (!response.IsSuccessStatusCode)
                         {
                             return false;
                         }
