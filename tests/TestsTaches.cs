@@ -11,11 +11,11 @@ using Xunit;
 
 namespace sauv_bd.Tests
 {
-    /// <summary>Un test par tâche de ../shared/JOBS.md, par FormAcceuil comme Program.Main l'assemble.</summary>
+    /// <summary>Un test par tâche du programme, par FormAcceuil comme Program.Main l'assemble.</summary>
     public class TestsTaches
     {
         [Fact]
-        public void T01_Demarrage()
+        public void Demarrage()
         {
             using (var banc = new Banc())
             {
@@ -45,7 +45,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T02_Sauvegarde_base()
+        public void Sauvegarde_base()
         {
             using (var banc = new Banc())
             {
@@ -73,7 +73,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T02_Sauvegarde_sans_moyen_parametre()
+        public void Sauvegarde_sans_moyen_parametre()
         {
             using (var banc = new Banc())
             {
@@ -87,7 +87,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T03_Sauvegarde_dossier()
+        public void Sauvegarde_dossier()
         {
             using (var banc = new Banc())
             {
@@ -113,7 +113,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T04_Replication_archives()
+        public void Replication_archives()
         {
             using (var banc = new Banc())
             {
@@ -140,7 +140,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T05_Envoi_journal()
+        public void Envoi_journal()
         {
             using (var banc = new Banc())
             {
@@ -158,7 +158,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T06_Compte_rendu_API()
+        public void Compte_rendu_API()
         {
             using (var banc = new Banc())
             {
@@ -184,7 +184,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T07_Sauvegarde_programmee()
+        public void Sauvegarde_programmee()
         {
             using (var banc = new Banc())
             {
@@ -201,7 +201,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T08_Annulation()
+        public void Annulation()
         {
             using (var banc = new Banc())
             {
@@ -232,7 +232,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T09_Journal()
+        public void Journal()
         {
             using (var banc = new Banc())
             {
@@ -258,7 +258,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T10_Parametres()
+        public void Parametres()
         {
             using (var banc = new Banc())
             {
@@ -300,7 +300,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T11_Decrypter_fichier_local()
+        public void Decrypter_fichier_local()
         {
             using (var banc = new Banc())
             {
@@ -323,7 +323,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T12_Decrypter_fichier_ftp()
+        public void Decrypter_fichier_ftp()
         {
             using (var banc = new Banc())
             {
@@ -350,7 +350,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T13_Mise_a_jour_manuelle()
+        public void Mise_a_jour_manuelle()
         {
             using (var banc = new Banc())
             {
@@ -374,7 +374,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T14_Mise_a_jour_automatique()
+        public void Mise_a_jour_automatique()
         {
             using (var banc = new Banc())
             {
@@ -392,7 +392,7 @@ namespace sauv_bd.Tests
         }
 
         [Fact]
-        public void T15_Fermeture()
+        public void Fermeture()
         {
             using (var banc = new Banc())
             {
