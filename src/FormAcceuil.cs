@@ -642,7 +642,7 @@ namespace sauv_bd
 
                     SetLabel("Compression du dossier : " + Form_param.chemin_dossier);
 
-                    // Compression via ICSharpZipLib
+                    // Compression via SharpZipLib
                     if (sauvegarde_en_cours && Compression.CreateSample(Form_param.chemin_dossier, folder_temp_path, pdossier_NomSauvegarde))
                     {
                         Log_BraleZo.Instance.Log("[Sauvegarde][Dossier][Compression]  Compression dossier réussie Fichier généré : " + pdossier_NomSauvegarde + ".gz");
